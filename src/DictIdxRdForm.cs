@@ -97,7 +97,8 @@ namespace dict {
       /// </summary>
       public static DictIndex rdIndex(String anIdxFileName) {
          DictIdxRdForm dif = new DictIdxRdForm();
-         dif.read(anIdxFileName);
+         // The read starts once the dialog has its window, so ready can always Invoke on it.
+         dif.Load += delegate { dif.read(anIdxFileName); };
          dif.ShowDialog();
          dif.stop();
          return dif.index;
