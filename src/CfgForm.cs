@@ -110,8 +110,9 @@ namespace dict {
          if (perc!=m_progressval) {
             m_progressval = perc;
             // progress is called from the import worker, so the bar is updated on the UI thread
-            // through Invoke with the stored value.
-            Invoke(m_evprogress);
+            // with the stored value; BeginInvoke never waits for it, so closing the dialog can
+            // join the worker.
+            BeginInvoke(m_evprogress);
          }
       }
       

@@ -90,7 +90,8 @@ namespace dict
 					st = new FileStream(m_dictfilename, FileMode.Open, FileAccess.Read, FileShare.None); // exclusive
 					DictParser p = new DictParser(this);
 					p.read(st);
-					saveIdx(m_index, m_dictfilename, m_idxfilename, m_progress_handler);
+					if(m_continue)
+						saveIdx(m_index, m_dictfilename, m_idxfilename, m_progress_handler);
 				}
 				catch (Exception excp)
 				{
@@ -145,7 +146,7 @@ namespace dict
 			return m_continue;
 		}
 		
-		private static void saveIdx(Hashtable anIndex, string aDictFileName, string anIdxFileName, IProgress aProgressHandler)
+		private void saveIdx(Hashtable anIndex, string aDictFileName, string anIdxFileName, IProgress aProgressHandler)
 		{
 			DictEntryRef deref;
 			BinaryWriter wr = null;
@@ -188,6 +189,9 @@ namespace dict
 
 					foreach(object key in keys) // save dictionary names (in lowercase) and refs to them indexes
 					{
+						// stop() ends the save too, and the half-written file is deleted below.
+						if(!m_continue)
+							throw new OperationCanceledException();
 						arr = (ArrayList)anIndex[key];
 						if(arr != null)
 						{
@@ -213,6 +217,8 @@ namespace dict
 					}
 					foreach(object key in keys) // save indexes
 					{
+						if(!m_continue)
+							throw new OperationCanceledException();
 						arr = (ArrayList)anIndex[key];
 						if(arr != null)
 						{
@@ -246,7 +252,11 @@ namespace dict
 				catch(Exception) {}
 			}
 			if(excp != null)
+			{
+				if(!m_continue)
+					File.Delete(anIdxFileName);
 				throw excp;
+			}
 		}
 		public Exception lastexcp { get { return m_lastexcp; } }
 

@@ -101,7 +101,8 @@ namespace dict {
 							if (llen > 0) {
 								string s = DictEntryRef.DICT_ENCODING.GetString(line, 0, llen);
 								llen = 0;
-								processLine(s, from, to);
+								// A false result from the handler ends the read.
+								if (!processLine(s, from, to)) return;
 							}
 							// Next line starts after this break byte, so "\r\n" yields an empty
 							// line that is skipped.
