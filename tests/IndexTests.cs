@@ -28,11 +28,18 @@ namespace dict.Tests {
          return dir;
       }
 
-      /// <summary>Writes DICT into a new folder and imports it as the Load button does.</summary>
-      public static string BuildIndex(out string message) {
+      /// <summary>Writes DICT into a new folder; idxfile is the index path beside it.</summary>
+      private static string newDict(out string idxfile) {
          string dir = NewDir();
-         string dictfile = Path.Combine(dir, "dict.txt"), idxfile = Path.Combine(dir, "dict.idx");
-         File.WriteAllText(dictfile, DICT);
+         idxfile = Path.Combine(dir, "dict.idx");
+         File.WriteAllText(Path.Combine(dir, "dict.txt"), DICT);
+         return Path.Combine(dir, "dict.txt");
+      }
+
+      /// <summary>Imports DICT as the Load button does.</summary>
+      public static string BuildIndex(out string message) {
+         string idxfile;
+         string dictfile = newDict(out idxfile);
          Progress p = new Progress();
          new DictImport(p, dictfile, idxfile).start();
          message = p.Wait();
@@ -52,6 +59,31 @@ namespace dict.Tests {
          string idxfile = BuildIndex(out message);
          Assert.StartsWith("Successfully created index", message);
          Assert.True(new FileInfo(idxfile).Length > 0);
+      }
+
+      /// <summary>Holds the import at the start of its save, for the test to stop it there.</summary>
+      private class SlowSave : IProgress {
+         public readonly ManualResetEvent Saving = new ManualResetEvent(false);
+         public bool Reported;
+         private int m_last;
+         public void progress(int perc) {
+            // The save's percentages start again below the parse's.
+            if (perc < m_last && !Saving.WaitOne(0)) { Saving.Set(); Thread.Sleep(500); }
+            m_last = perc;
+         }
+         public void ready(string msg) { Reported = true; }
+      }
+
+      [Fact]
+      public void StoppingTheSaveLeavesNoIndex() {
+         string idxfile;
+         SlowSave p = new SlowSave();
+         DictImport import = new DictImport(p, newDict(out idxfile), idxfile);
+         import.start();
+         Assert.True(p.Saving.WaitOne(30000), "the save did not start");
+         import.stop();
+         Assert.False(File.Exists(idxfile));
+         Assert.False(p.Reported);
       }
 
       [Fact]
