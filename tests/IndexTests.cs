@@ -31,9 +31,10 @@ namespace dict.Tests {
       /// <summary>Writes DICT into a new folder; idxfile is the index path beside it.</summary>
       private static string newDict(out string idxfile) {
          string dir = NewDir();
+         string dictfile = Path.Combine(dir, "dict.txt");
          idxfile = Path.Combine(dir, "dict.idx");
-         File.WriteAllText(Path.Combine(dir, "dict.txt"), DICT);
-         return Path.Combine(dir, "dict.txt");
+         File.WriteAllText(dictfile, DICT);
+         return dictfile;
       }
 
       /// <summary>Imports DICT as the Load button does.</summary>
