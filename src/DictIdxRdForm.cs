@@ -74,8 +74,9 @@ namespace dict {
             m_progressval = perc;
             try {
                // Exceptions are swallowed because progress may arrive before the window handle
-               // exists or after it closes.
-               Invoke(m_evprogress);
+               // exists or after it closes. BeginInvoke never waits for the UI thread, which joins
+               // the reader once the dialog is closed.
+               BeginInvoke(m_evprogress);
             }catch (Exception) {}
          }
       }
@@ -83,8 +84,11 @@ namespace dict {
       public void ready(String msg) {
          if (msg!=null) MessageBox.Show(msg,Dict.res("Info"));
          // ready is expected to end the read; it closes the dialog through the UI thread, which
-         // lets rdIndex continue.
-         Invoke(m_evclose);
+         // lets rdIndex continue. A dialog the user closed first has lost its window, and
+         // BeginInvoke then throws.
+         try {
+            BeginInvoke(m_evclose);
+         }catch (Exception) {}
       }
 
       private void stop() {
@@ -97,7 +101,7 @@ namespace dict {
       /// </summary>
       public static DictIndex rdIndex(String anIdxFileName) {
          DictIdxRdForm dif = new DictIdxRdForm();
-         // The read starts once the dialog has its window, so ready can always Invoke on it.
+         // The read starts once the dialog has its window, so ready can close it.
          dif.Load += delegate { dif.read(anIdxFileName); };
          dif.ShowDialog();
          dif.stop();

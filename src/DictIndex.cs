@@ -110,7 +110,9 @@ namespace dict
 			ArrayList matchwords = new ArrayList();
 			if( m_index != null && keywordre != null )
 			{
-				r = new Regex( keywordre.ToUpper() );
+				// The keys are uppercase, so matching ignores case; the pattern stays as typed, as
+				// uppercasing it would turn escapes such as \w into their opposites.
+				r = new Regex( keywordre, RegexOptions.IgnoreCase );
 				foreach( Object o in m_index.Keys )
 					if( r.IsMatch( o.ToString() ) )
 						matchwords.Add(o);				
@@ -133,7 +135,7 @@ namespace dict
 				}
 			}
 			// cut off
-			if( strc < 150 && strc > 0 )
+			if( strc < 150 )
 			{
 				strtemp = strret;
 				strret = new string[strc];

@@ -82,8 +82,8 @@ namespace dict.Tests {
          Assert.Equal("new.idx", new DictCfg().idxfile);
       }
 
-      [Fact]
-      public void ClosingTheConfigDialogEndsARunningLoad() {
+      /// <summary>Writes a dictionary of 200,000 lines, each with a headword of its own.</summary>
+      private static DictCfg bigDict() {
          string dir = IndexTests.NewDir();
          DictCfg cfg = new DictCfg();
          cfg.dictfile = Path.Combine(dir, "big.txt");
@@ -95,6 +95,36 @@ namespace dict.Tests {
                w.WriteLine("{0} lemma :: meaning of {0}", word);
             }
          }
+         return cfg;
+      }
+
+      [Fact]
+      public void ClosingTheWaitDialogStillReturnsTheIndex() {
+         DictCfg cfg = bigDict();
+         Progress p = new Progress();
+         new DictImport(p, cfg.dictfile, cfg.idxfile).start();
+         p.Wait();
+         onUiThread(() => {
+            // The close races the reader, so it is tried ten times.
+            for (int i = 0; i < 10; i++) {
+               System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+               timer.Interval = 10;
+               timer.Tick += delegate {
+                  Form f = Application.OpenForms.OfType<DictIdxRdForm>().LastOrDefault();
+                  if (f != null && f.Controls.OfType<ProgressBar>().First().Value > 0) { timer.Stop(); f.Close(); }
+               };
+               timer.Start();
+               DictIndex idx = DictIdxRdForm.rdIndex(cfg.idxfile);
+               timer.Dispose();
+               Assert.Equal(new[] { "zzzk lemma :: meaning of zzzk" }, idx.get("zzzk"));
+               idx.Dispose();
+            }
+         });
+      }
+
+      [Fact]
+      public void ClosingTheConfigDialogEndsARunningLoad() {
+         DictCfg cfg = bigDict();
          onUiThread(() => {
             CfgForm f = new CfgForm(cfg);
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();

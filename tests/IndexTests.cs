@@ -101,7 +101,8 @@ namespace dict.Tests {
          string message;
          DictIndex idx = read(BuildIndex(out message));
          Assert.Equal(new[] { "mouse (small) :: Maus" }, idx.getre("^mo"));
-         Assert.All(idx.getre("^cat"), s => Assert.Null(s));
+         Assert.Equal(new[] { "mouse (small) :: Maus" }, idx.getre("^m\\w+e$"));
+         Assert.Empty(idx.getre("^cat"));
          idx.Dispose();
       }
 
