@@ -7,7 +7,7 @@ namespace dict {
    /// Byte range of one entry in the dictionary file, stored in narrowed types.
    /// </summary>
    public class DictEntryRef {
-      public static System.Text.Encoding DICT_ENCODING = System.Text.Encoding.Default;
+      public static Encoding DICT_ENCODING = Encoding.Default;
 
       private int m_beg = 0;
       private short m_len = 0;
@@ -28,7 +28,7 @@ namespace dict {
             // The stream position is restored afterwards so callers sharing the stream are not
             // moved.
             long oldpos = input.Position;
-            input.Position = (long)m_beg;
+            input.Position = m_beg;
             // One byte less than len is read, so the last byte of the range is left out.
             int rd = input.Read(buf,0,buf.Length-1);
             ret = DICT_ENCODING.GetString(buf,0,rd);

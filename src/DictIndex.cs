@@ -73,7 +73,7 @@ namespace dict
 						// Each record in the array is 6 bytes, an Int32 offset and an Int16
 						// length; with m_arraybegin 1000 and entryref[0] 10, reading starts at
 						// 1060.
-						long index = m_arraybegin + ((int)(entryref[0]) )* 6;
+						long index = m_arraybegin + entryref[0] * 6;
 						int wordc = entryref[1] ;
 						if( wordc > 0 )
 						{
@@ -98,7 +98,7 @@ namespace dict
 					}
 				}
 			}
-			catch( Exception e ){}
+			catch( Exception ){}
 			return strret;
 		}
 		
@@ -139,7 +139,7 @@ namespace dict
 			{
 				strtemp = strret;
 				strret = new string[strc];
-				System.Array.Copy( strtemp,strret,strc );
+				Array.Copy( strtemp,strret,strc );
 				strtemp = null;
 			}
 			return strret;
@@ -211,7 +211,7 @@ namespace dict
 			{
 				try{
 				indexreader.Close();
-				}catch( Exception e ){}
+				}catch( Exception ){}
 			}
 			
 			if( m_progresshandler != null )
@@ -231,14 +231,14 @@ namespace dict
 			{
 				try{
 					m_indexfilereader.Close();
-				}catch(Exception e){}
+				}catch(Exception){}
 				m_indexfilereader = null;
 			}
 			if(m_dictfilestream != null)
 			{
 				try{
 					m_dictfilestream.Close();
-				}catch(Exception e ){}
+				}catch(Exception){}
 				m_dictfilestream = null;
 			}
 			if( m_index != null )
