@@ -147,16 +147,16 @@ namespace dict {
       }
 
       private void resizeControls() {
-         System.Drawing.Size  mysize = Size;
+         Size mysize = Size;
          int myhgt = mysize.Height;
          int mywid = mysize.Width;
 
          m_keyword.Location = new Point(5,5);
-         m_keyword.Size     = new System.Drawing.Size(mywid-20,30);
+         m_keyword.Size     = new Size(mywid-20,30);
          m_answer.Location  = new Point(5,40);
          // The answer box takes the height left under the keyword box, leaving 120 px for the menu
          // and borders.
-         m_answer.Size      = new System.Drawing.Size(mywid-20,myhgt-120);
+         m_answer.Size      = new Size(mywid-20,myhgt-120);
       }
    // ---------------     
       public DictForm() {
