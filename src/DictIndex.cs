@@ -118,16 +118,16 @@ namespace dict
 						matchwords.Add(o);				
 			}
 			// set the results
-			string[] strret = new string[150];
+			string[] strret = new string[DictImport.MAXENTRIES];
 			int strc = 0;
 			string[] strtemp;
 			foreach( Object o in matchwords )
 			{
-				if( strc >= 150 ) break;
+				if( strc >= DictImport.MAXENTRIES ) break;
 				strtemp = get( o.ToString() );
 				if( strtemp != null )
 				{
-					for( int i = 0 ; i < strtemp.Length && strc < 150 ; ++ i )
+					for( int i = 0 ; i < strtemp.Length && strc < DictImport.MAXENTRIES ; ++ i )
 					{
 						strret[ strc ] = strtemp[i];
 						strc += 1;
@@ -135,7 +135,7 @@ namespace dict
 				}
 			}
 			// cut off
-			if( strc < 150 )
+			if( strc < DictImport.MAXENTRIES )
 			{
 				strtemp = strret;
 				strret = new string[strc];
