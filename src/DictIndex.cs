@@ -158,23 +158,23 @@ namespace dict
 				int count = indexreader.ReadInt32();
 				m_index = new Hashtable(count);
 				
-				int buffpos = indexreader.ReadInt32();
-				if( buffpos > buff.Length )
-					buff = new byte[buffpos];
-				buffpos = indexreader.Read( buff, 0, buffpos );
+				int bufflen = indexreader.ReadInt32();
+				if( bufflen > buff.Length )
+					buff = new byte[bufflen];
+				bufflen = indexreader.Read( buff, 0, bufflen );
 				
-				m_dictfilename = DictEntryRef.DICT_ENCODING.GetString( buff, 0, buffpos );
+				m_dictfilename = DictEntryRef.DICT_ENCODING.GetString( buff, 0, bufflen );
 				// Look for the dictionary at the stored path, then beside the index file, then in
 				// Utils.Exedir; if none exists, the last path is kept.
 				if( !File.Exists( m_dictfilename ) )
 				{
-					String drequetfile = Path.GetFileName( m_dictfilename );
-					String dquestdir = Path.GetDirectoryName(m_filename);
-					m_dictfilename = Path.Combine( dquestdir, drequetfile );
+					String dictname = Path.GetFileName( m_dictfilename );
+					String searchdir = Path.GetDirectoryName(m_filename);
+					m_dictfilename = Path.Combine( searchdir, dictname );
 					if( !File.Exists( m_dictfilename ) )
 					{
-						dquestdir = Utils.Exedir;
-						m_dictfilename = Path.Combine( dquestdir, drequetfile );
+						searchdir = Utils.Exedir;
+						m_dictfilename = Path.Combine( searchdir, dictname );
 					}
 				}
 				
@@ -182,12 +182,12 @@ namespace dict
 				
 				for( int i = 1 ; i <= count ; ++ i )
 				{
-					buffpos = indexreader.ReadInt32();
-					if( buffpos > buff.Length )
-						buff = new byte[buffpos];
+					bufflen = indexreader.ReadInt32();
+					if( bufflen > buff.Length )
+						buff = new byte[bufflen];
 					
-					buffpos = indexreader.Read( buff, 0, buffpos );
-					key = DictEntryRef.DICT_ENCODING.GetString( buff, 0, buffpos );
+					bufflen = indexreader.Read( buff, 0, bufflen );
+					key = DictEntryRef.DICT_ENCODING.GetString( buff, 0, bufflen );
 					value = new int[2];
 					value[0] = indexreader.ReadInt32();
 					value[1] = indexreader.ReadInt32();
