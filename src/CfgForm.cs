@@ -26,43 +26,43 @@ namespace dict {
 
          Controls.Clear();
          
-         Label     lab1  = null;
-         Label     lab2  = null;
-         Button    btn1  = null;
-         Button    btn2  = null;
-         Button    btn3  = null;
+         Label     labIdx     = null;
+         Label     labDict    = null;
+         Button    btnSelIdx  = null;
+         Button    btnSelDict = null;
+         Button    btnLoad    = null;
          Button    btnOK = null;
          Button    btnCan= null;
          Size      msz   =  new Size(70,20);
  
-         lab1 = new Label();
-         lab1.Location  = new Point(5,5);
-         lab1.Text      = Dict.res("Index file");
+         labIdx = new Label();
+         labIdx.Location  = new Point(5,5);
+         labIdx.Text      = Dict.res("Index file");
 
          m_idxfile.Location = new Point(5,30);
          m_idxfile.Size     = new Size(170,30);
 
-         lab2 = new Label();
-         lab2.Location  = new Point(5,60);
-         lab2.Text      = Dict.res("Dictionary file");
+         labDict = new Label();
+         labDict.Location  = new Point(5,60);
+         labDict.Text      = Dict.res("Dictionary file");
 
          m_dictfile.Location = new Point(5,85);
          m_dictfile.Size     = new Size(100,30);
 
-         btn1      = new Button();
-         btn1.Location  = new Point(175,30);
-         btn1.Size      = msz;
-         btn1.Text      = Dict.res("Select");
+         btnSelIdx      = new Button();
+         btnSelIdx.Location  = new Point(175,30);
+         btnSelIdx.Size      = msz;
+         btnSelIdx.Text      = Dict.res("Select");
 
-         btn2      = new Button();
-         btn2.Location  = new Point(105,85);
-         btn2.Size      = msz;
-         btn2.Text      = Dict.res("Select");
+         btnSelDict      = new Button();
+         btnSelDict.Location  = new Point(105,85);
+         btnSelDict.Size      = msz;
+         btnSelDict.Text      = Dict.res("Select");
 
-         btn3           = new Button();
-         btn3.Location  = new Point(175,85);
-         btn3.Size      = msz;
-         btn3.Text      = Dict.res("Load");
+         btnLoad           = new Button();
+         btnLoad.Location  = new Point(175,85);
+         btnLoad.Size      = msz;
+         btnLoad.Text      = Dict.res("Load");
 
          m_progress.Location = new Point(5,120);
          m_progress.Size     = new Size(240,20);
@@ -79,13 +79,13 @@ namespace dict {
          btnCan.Text    = Dict.res("Cancel");
          btnCan.DialogResult = DialogResult.Cancel;
 
-         Controls.Add(lab1);
+         Controls.Add(labIdx);
          Controls.Add(m_idxfile);
-         Controls.Add(btn1);
-         Controls.Add(lab2);
+         Controls.Add(btnSelIdx);
+         Controls.Add(labDict);
          Controls.Add(m_dictfile);
-         Controls.Add(btn2);
-         Controls.Add(btn3);
+         Controls.Add(btnSelDict);
+         Controls.Add(btnLoad);
          Controls.Add(m_progress);
          Controls.Add(btnOK);
          Controls.Add(btnCan);
@@ -94,9 +94,9 @@ namespace dict {
 
          ResumeLayout(false);
 
-         btn1.Click += new EventHandler(onSelIdxFile);
-         btn2.Click += new EventHandler(onSelDictFile);
-         btn3.Click += new EventHandler(onLoadDictFile);
+         btnSelIdx.Click += new EventHandler(onSelIdxFile);
+         btnSelDict.Click += new EventHandler(onSelDictFile);
+         btnLoad.Click += new EventHandler(onLoadDictFile);
       }
 
       private void internal_progress(Object sender,EventArgs e) {

@@ -29,35 +29,35 @@ namespace dict {
          Controls.Add(m_keyword);
          Controls.Add(m_answer);
 
-         MenuItem mi1 = new MenuItem();
-         mi1.Text = Dict.res("Exit");
-         mi1.Click += new EventHandler(onMenuExit);
+         MenuItem miExit = new MenuItem();
+         miExit.Text = Dict.res("Exit");
+         miExit.Click += new EventHandler(onMenuExit);
 
-         MenuItem mi21 = new MenuItem();
-         mi21.Text = Dict.res("Config");
-         mi21.Click += new EventHandler(onMenuCfg);
+         MenuItem miCfg = new MenuItem();
+         miCfg.Text = Dict.res("Config");
+         miCfg.Click += new EventHandler(onMenuCfg);
 
-         MenuItem mi2 = new MenuItem();
-         mi2.Text = Dict.res("Dictionary");
-         mi2.MenuItems.Add(mi21);
-         mi2.MenuItems.Add(mi1);
+         MenuItem miDict = new MenuItem();
+         miDict.Text = Dict.res("Dictionary");
+         miDict.MenuItems.Add(miCfg);
+         miDict.MenuItems.Add(miExit);
 
-         MenuItem mi31 = new MenuItem();
-         mi31.Text = Dict.res("Reg. Expr.");
-         mi31.Click += new EventHandler(onMenuSearchRE);
+         MenuItem miRegExpr = new MenuItem();
+         miRegExpr.Text = Dict.res("Reg. Expr.");
+         miRegExpr.Click += new EventHandler(onMenuSearchRE);
 
-         MenuItem mi32 = new MenuItem();
-         mi32.Text = Dict.res("Exact");
-         mi32.Click += new EventHandler(onMenuSearchExact);
+         MenuItem miExact = new MenuItem();
+         miExact.Text = Dict.res("Exact");
+         miExact.Click += new EventHandler(onMenuSearchExact);
 
-         MenuItem mi3 = new MenuItem();
-         mi3.Text = Dict.res("Search");
-         mi3.MenuItems.Add(mi32);
-         mi3.MenuItems.Add(mi31);
+         MenuItem miSearch = new MenuItem();
+         miSearch.Text = Dict.res("Search");
+         miSearch.MenuItems.Add(miExact);
+         miSearch.MenuItems.Add(miRegExpr);
 
          MainMenu mm = new MainMenu();
-         mm.MenuItems.Add(mi2);
-         mm.MenuItems.Add(mi3);
+         mm.MenuItems.Add(miDict);
+         mm.MenuItems.Add(miSearch);
          Menu = mm;
 
          Text     = Dict.res("Dictionary");
