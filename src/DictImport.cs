@@ -187,7 +187,7 @@ namespace dict
 					int offset = 0;
 					int count;
 
-					foreach(object key in keys) // save dictionary names (in lowercase) and refs to them indexes
+					foreach(object key in keys) // save dictionary words (in uppercase) and refs to their indexes
 					{
 						// stop() ends the save too, and the half-written file is deleted below.
 						if(!m_continue)
