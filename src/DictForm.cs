@@ -102,11 +102,11 @@ namespace dict {
       private void onMenuSearchRE(Object sender,EventArgs e) {
          if (m_dictindex!=null) {
             m_answer.Text = String.Empty;
-            String[] map = m_dictindex.getre(m_keyword.Text);
-            if (map!=null) {
+            String[] ar = m_dictindex.getre(m_keyword.Text);
+            if (ar!=null) {
                // The exact output length is counted first so the StringBuilder never grows.
                int size = 0;
-               foreach(String s in map) {
+               foreach(String s in ar) {
                   if (s!=null) {
                      size += s.Length;
                      size += Utils.newline.Length;
@@ -116,7 +116,7 @@ namespace dict {
                   // The keyword is saved only when the search produced text.
                   m_cfg.keyword = m_keyword.Text;
                   StringBuilder sb = new StringBuilder(size);
-                  foreach(String s in map) if (s!=null) sb.Append(s).Append(Utils.newline);
+                  foreach(String s in ar) if (s!=null) sb.Append(s).Append(Utils.newline);
                   m_answer.Text = sb.ToString();
                   m_answer.Focus();
                }
